@@ -127,7 +127,7 @@ public static class Player
             if (c is Text txt && txt.text != string.Empty) sbLine.Append("  \"" + txt.text + "\"");
             if (c is InputField field) sbLine.Append("  [" + field.text + "]");
             if (c is Dropdown dropdown) sbLine.Append("  <" + dropdown.options[dropdown.value].text + ">");
-            if (c is Image img && img.sprite != null) sbLine.Append("  picture " + img.sprite.name + " " + img.sprite.texture.width + "x" + img.sprite.texture.height);
+            if (c is Image img && img.sprite != null) sbLine.Append("  picture " + (img.sprite.name == null ? "" : img.sprite.name + " ") + img.sprite.texture.width + "x" + img.sprite.texture.height);
             if (c is Image fill && fill.fillAmount < 1f) sbLine.Append("  fill " + fill.fillAmount.ToString(CultureInfo.InvariantCulture));
             if (c is Graphic graphic && graphic.color != Color.white) sbLine.Append("  " + (graphic.color == Color.green ? "green" : graphic.color == Color.red ? "red" : graphic.color.ToString()));
             if (c is Button button && !button.interactable) sbLine.Append("  (disabled)");

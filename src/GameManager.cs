@@ -42,6 +42,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	void OnEnable(){
+		listBlankPos.Clear ();
 		for (int i = 0; i < 4; i++) {
 			listBlankPos.Add (i);
 		}

@@ -63,8 +63,16 @@ public class GamePlay : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The server takes the stake as the round starts: here for the first round, and in
+    /// GameManager.Rematch for the rounds after it.
+    /// </summary>
     void OnGameStart()
     {
+        if (GameManager.Instance.iPlayCount == 1)
+        {
+            txtCoin.text = (int.Parse(txtCoin.text) - int.Parse(Database.Instance.GetString(Database.Key.AMOUNT))).ToString();
+        }
         GameManager.Instance.CloseWaitingPanel();
         StartCoroutine(GameManager.Instance.TypingTimer());
     }

@@ -31,9 +31,18 @@ public abstract class GameTest : IDisposable
         Player.Start("http://localhost:" + server.HttpPort + "/", "localhost", server.SocketPort);
     }
 
+    /// <summary>
+    /// Starts the game afresh against the same server.
+    /// </summary>
+    protected void Restart()
+    {
+        Player.Start("http://localhost:" + server.HttpPort + "/", "localhost", server.SocketPort);
+    }
+
     public void Dispose()
     {
         SynchronizationContext.SetSynchronizationContext(null);
+        EngineHost.bReachable = true;
         server?.Dispose();
     }
 
@@ -61,6 +70,49 @@ public abstract class GameTest : IDisposable
         }
         Assert.Contains(sText, sScreen);
         return sScreen;
+    }
+
+    /// <summary>
+    /// Runs frames until the screen passes the check, and returns the screen.
+    /// </summary>
+    protected static string WaitUntil(Func<string, bool> Done, double fSeconds = 5)
+    {
+        DateTime dtEnd = DateTime.UtcNow.AddSeconds(fSeconds);
+        string sScreen = Show();
+        while (!Done(sScreen) && DateTime.UtcNow < dtEnd)
+        {
+            Player.Frame();
+            sScreen = Show();
+        }
+        Assert.True(Done(sScreen), sScreen);
+        return sScreen;
+    }
+
+    protected static string Alert(string sText, double fSeconds = 5)
+    {
+        return WaitFor("AlertText  \"" + sText + "\"", fSeconds);
+    }
+
+    /// <summary>
+    /// A port that refuses connections.
+    /// </summary>
+    protected static int ClosedPort()
+    {
+        TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int iPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return iPort;
+    }
+
+    /// <summary>
+    /// Opens the stake panel from the hub and waits for the server's stakes.
+    /// </summary>
+    protected static string OpenStakes()
+    {
+        Do("click GameSelectionPanel OnclickThreeDigitGold");
+        WaitFor("Amount3  \"100\"");
+        return Settle();
     }
 
     /// <summary>
@@ -114,6 +166,11 @@ public abstract class GameTest : IDisposable
             client = new TcpClient("localhost", _server.SocketPort);
             reader = new StreamReader(client.GetStream());
             writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
+        }
+
+        public void Join(string sAmount)
+        {
+            Send("game_request", "access_token", sToken, "amount", sAmount);
         }
 
         public void Send(string sEvent, params string[] arrKeyValues)
