@@ -85,14 +85,14 @@ namespace UnityEngine
         public static void Log(object message) { Console.Error.WriteLine(message); }
     }
 
-    public enum KeyCode { None, Escape, Space, S, Return }
+    public enum KeyCode { None, Escape, Space, S }
 
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key) { return EngineHost.setKeys.Contains(key); }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -179,8 +179,10 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public string sLastTrigger;
-        public void SetTrigger(string name) { sLastTrigger = name; }
+        /// <summary>
+        /// Nothing is animated, so a trigger changes nothing.
+        /// </summary>
+        public void SetTrigger(string name) { }
     }
 
     public class AnimationClip : Object
@@ -193,11 +195,9 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         List<AnimationClip> listClips = new List<AnimationClip>();
-        float fStartTime = -1f;
-        public bool isPlaying { get { return fStartTime >= 0f && clip != null && Time.time < fStartTime + clip.length; } }
         public void AddClip(AnimationClip clip, string newName) { clip.name = newName; listClips.Add(clip); }
         public AnimationClip GetClip(string name) { return listClips.FirstOrDefault(c => c.name == name); }
-        public bool Play() { fStartTime = Time.time; return clip != null; }
+        public bool Play() { return clip != null; }
     }
 }
 
