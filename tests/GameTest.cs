@@ -28,7 +28,7 @@ public abstract class GameTest : IDisposable
     {
         SynchronizationContext.SetSynchronizationContext(null);
         server = GameServer.Start(new[] { "--http-port", "0", "--socket-port", "0" }.Concat(arrServerArgs).ToArray());
-        Player.Start("http://localhost:" + server.HttpPort + "/", "localhost", server.SocketPort);
+        Restart();
     }
 
     /// <summary>
@@ -61,15 +61,7 @@ public abstract class GameTest : IDisposable
     /// </summary>
     protected static string WaitFor(string sText, double fSeconds = 5)
     {
-        DateTime dtEnd = DateTime.UtcNow.AddSeconds(fSeconds);
-        string sScreen = Show();
-        while (!sScreen.Contains(sText) && DateTime.UtcNow < dtEnd)
-        {
-            Player.Frame();
-            sScreen = Show();
-        }
-        Assert.Contains(sText, sScreen);
-        return sScreen;
+        return WaitUntil(s => s.Contains(sText), fSeconds);
     }
 
     /// <summary>

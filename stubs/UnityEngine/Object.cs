@@ -281,7 +281,7 @@ namespace UnityEngine
         public Vector3 position;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value); } }
+        public Transform parent { get { return parentTransform; } }
         public int childCount { get { return listChildren.Count; } }
         public Transform GetChild(int index) { return listChildren[index]; }
         public IEnumerator GetEnumerator() { return listChildren.ToList().GetEnumerator(); }
