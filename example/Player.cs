@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Does what a player does, one typed command at a time: click OBJECT METHOD [ARG], type OBJECT TEXT,
+/// Does what a player does, one typed command at a time: click OBJECT METHOD [ARG], type OBJECT TEXT (or option),
 /// key KEYCODE, wait SECONDS, show.
 /// </summary>
 public static class Player
@@ -49,7 +49,11 @@ public static class Player
                 Click(Find(arrArgs[0]), arrArgs[1], arrArgs.Length > 2 ? arrArgs[2] : null);
                 break;
             case "type":
-                Find(arrArgs[0]).GetComponent<InputField>().text = sRest.Substring(arrArgs[0].Length).Trim();
+                GameObject goField = Find(arrArgs[0]);
+                string sText = sRest.Substring(arrArgs[0].Length).Trim();
+                Dropdown dropdown = goField.GetComponent<Dropdown>();
+                int iOption = dropdown == null ? -1 : dropdown.options.FindIndex(o => o.text == sText);
+                if (iOption >= 0) dropdown.value = iOption; else goField.GetComponent<InputField>().text = sText;
                 break;
             case "key":
                 EngineHost.PressKey(Enum.Parse<KeyCode>(sRest, true));

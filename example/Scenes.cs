@@ -77,7 +77,7 @@ public static class Scenes
         popup.popUpCanvas = Go("AlertPopup", popup.gameObject, false);
         popup.imgWarning = Img("Warning", popup.popUpCanvas).gameObject;
         popup.txtPopUp = Txt("AlertText", popup.popUpCanvas, "", TextFontController.TextType.BODY);
-        popup.retryButton = Go("RetryButton", popup.popUpCanvas);
+        popup.retryButton = Go("RetryButton", popup.popUpCanvas, false);
         popup.retryButton.AddComponent<Button>();
         popup.quitPopupCanvas = Go("QuitPopup", popup.gameObject, false);
         Txt("QuitText", popup.quitPopupCanvas, "Do you want to quit?", TextFontController.TextType.BODY);

@@ -88,7 +88,6 @@ public class GamePlay : MonoBehaviour
         JSONNode node = JSON.Parse(_data);
         string sWinningNumber = node["winning_number"].Value;
         GameManager.Instance.DisableTypingTimer();
-        GameManager.Instance.GameResult(sWinningNumber);
         for (int i = 0; i < node["players"].Count; i++)
         {
             JSONNode player = node["players"][i];
@@ -98,6 +97,8 @@ public class GamePlay : MonoBehaviour
                 GameManager.Instance.iWinCount++;
             }
         }
+        // After the loop: ReavelNumber puts the number that the server gave the player into its field.
+        GameManager.Instance.GameResult(sWinningNumber);
     }
 
     void OnRematchRequest(string _data)

@@ -133,6 +133,19 @@ public abstract class GameTest : IDisposable
         return sScreen;
     }
 
+    /// <summary>
+    /// Signs in and chooses the second stake (20), which player two joins over the socket.
+    /// </summary>
+    protected SocketPlayer SignInAgainstPlayerTwo()
+    {
+        SignIn();
+        OpenStakes();
+        SocketPlayer two = new SocketPlayer(server, "player.two@mail.example");
+        Do("click BetAmountSelectionPanel BetAmountSelectButtonClick 1");
+        two.Join("20");
+        return two;
+    }
+
     protected GameServerStub.User UserOf(string sEmail)
     {
         return server.Store.Users.First(u => u.Email == sEmail);

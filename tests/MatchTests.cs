@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -64,26 +65,27 @@ public class MatchTests : GameTest
     public void RematchYesPlaysTheNextRoundAtTheStakeAndNoSummarisesTheSession()
     {
         StartGame("--wait", "3", "--typing", "2", "--rematch", "7");
-        SignIn();
-        OpenStakes();
-        using (SocketPlayer two = new SocketPlayer(server, "player.two@mail.example"))
+        using (SocketPlayer two = SignInAgainstPlayerTwo())
         {
-            Do("click BetAmountSelectionPanel BetAmountSelectButtonClick 1");
-            two.Join("20");
             for (int i = 0; i < 2; i++)
             {
                 two.Expect("game_start");
+                WaitFor("PotText  \"40\"");
                 Do("click NumPad OnClickNumber 4", "click NumPad OnClickNumber 5", "click NumPad OnClickNumber 6", "click NumPad CloseButton");
                 two.Send("ready", "number", "456");
                 two.Expect("rematch_request", 15);
                 WaitFor("RematchText  \"Do you want to play again?\"");
                 if (i == 0)
                 {
-                    Do("click RematchPopup YesButtonClicked");
+                    two.Send("rematch_accept");
+                    two.Expect("rematch_accepted");
+                    // No frame runs until the server has had 50 ms to answer, while the old seats still stand.
+                    Player.Find("RematchPopup").GetComponent<RematchPanel>().YesButtonClicked();
+                    Thread.Sleep(50);
+                    Player.Frame();
                     string sScreen = Show();
                     Assert.Contains("CoinText  \"976\"", sScreen);
                     Assert.DoesNotContain("Player Two", sScreen);
-                    two.Send("rematch_accept");
                     WaitFor("Name  \"Player Two\"");
                 }
             }
@@ -97,16 +99,27 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void ANumberThatTheServerGaveThePlayerAndThatWinsReadsYouWinBesideTheCrown()
+    {
+        StartGame("--wait", "2", "--typing", "30");
+        using (SocketPlayer two = SignInAgainstPlayerTwo())
+        {
+            two.Expect("game_start");
+            WaitFor("PotText  \"40\"");
+            GamePlay.Instance.server.FireGameResultSuccess("{\"winning_number\":\"123\",\"players\":[{\"user_id\":\"" + Database.Instance.GetString(Database.Key.USER_ID)
+                + "\",\"number\":\"123\",\"winning_amount\":\"32\"},{\"user_id\":\"" + two.sUserId + "\",\"number\":\"456\",\"winning_amount\":\"0\"}]}");
+            WaitFor("WinningHeading  \"You Win\"");
+            WaitFor("MainUserCrown");
+        }
+    }
+
+    [Fact]
     public void RematchWithoutMoreCoinsThanTheStakeAfterASharedWinSaysInsufficientBalanceAndLeaves()
     {
         StartGame("--wait", "2", "--typing", "2", "--rematch", "1");
         UserOf("player.one@mail.example").WalletMoney = 20;
-        SignIn();
-        OpenStakes();
-        using (SocketPlayer two = new SocketPlayer(server, "player.two@mail.example"))
+        using (SocketPlayer two = SignInAgainstPlayerTwo())
         {
-            Do("click BetAmountSelectionPanel BetAmountSelectButtonClick 1");
-            two.Join("20");
             two.Expect("game_start");
             Do("click NumPad OnClickNumber 4", "click NumPad OnClickNumber 5", "click NumPad OnClickNumber 6", "click NumPad CloseButton");
             two.Send("ready", "number", "456");

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using GameServerStub;
 using UnityEngine;
 using Xunit;
@@ -27,8 +29,13 @@ public class PanelTests : GameTest
         Alert("Please enter amount");
         Do("type RedeemAmount 5000", "click RedeemPanel Redeem");
         Alert("Insufficient coins");
-        Do("type RedeemAmount 300", "click RedeemPanel Redeem");
+        StringWriter log = new StringWriter();
+        TextWriter outBefore = Console.Out;
+        Console.SetOut(log);
+        Do("type ProviderDropdown CashWallet", "type RedeemAmount 300", "click RedeemPanel Redeem");
         Alert("Redeem Request Sent Successfully");
+        Console.SetOut(outBefore);
+        Assert.Contains("300 coins to CashWallet", log.ToString());
         Assert.Contains("Title  \"GameSelectionPanel\"", WaitFor("CoinText  \"700\""));
         Assert.Equal(700, UserOf("player.one@mail.example").WalletMoney);
     }

@@ -9,7 +9,8 @@
 // - Typing over: no number -> random 100..998; the winning number is drawn from the players' numbers; its
 //   holders each get floor(pot*80/100 / winners); game_result to all.
 // - Rematch delay later: rematch_request to all; the room waits again with everyone pending; rematch_accept
-//   -> rematch_accepted, join_room, enter_user among the active. New joiners of the stake may join too.
+//   -> rematch_accepted; the first tick 100 ms later seats them (join_room, enter_user among the seated), as a
+//   server across a network answers frames later. New joiners of the stake may join too.
 // - rematch_decline (answered rematch_declined), leave or a closed connection take the player out; the
 //   others get leave {user_id}; an empty room is removed.
 // - Store.oLock guards all state; a timer ticks the rooms every 100 ms; writes lock their connection.
@@ -35,6 +36,7 @@ namespace GameServerStub
             public Room room;
             public string sNumber;
             public bool bPending;
+            public DateTime dtSeat = DateTime.MaxValue;
         }
 
         class Room
@@ -200,8 +202,8 @@ namespace GameServerStub
                     return;
                 }
                 _player.bPending = false;
+                _player.dtSeat = DateTime.UtcNow.AddSeconds(0.1);
                 Send(_player, "rematch_accepted");
-                Join(_player);
             }
             else if (sEvent == "rematch_decline" || sEvent == "leave")
             {
@@ -218,7 +220,7 @@ namespace GameServerStub
         {
             Room room = _player.room;
             Send(_player, "join_room", new { wait = Math.Max(0, Math.Round((room.dtDeadline - DateTime.UtcNow).TotalSeconds, 1)) });
-            List<Player> listActive = room.listPlayers.Where(p => !p.bPending).ToList();
+            List<Player> listActive = room.listPlayers.Where(p => !p.bPending && p.dtSeat == DateTime.MaxValue).ToList();
             foreach (Player to in listActive)
             {
                 listActive.ForEach(p => Send(to, "enter_user", new { user_id = p.user.Id, name = p.user.Name, image = p.user.Image }));
@@ -244,6 +246,11 @@ namespace GameServerStub
         {
             lock (store.oLock)
             {
+                foreach (Player player in listPlayers.Where(p => p.dtSeat <= DateTime.UtcNow).ToList())
+                {
+                    player.dtSeat = DateTime.MaxValue;
+                    if (player.room != null) Join(player);
+                }
                 foreach (Room room in listRooms.Where(r => DateTime.UtcNow >= r.dtDeadline).ToList())
                 {
                     List<Player> listIn = room.listPlayers;
