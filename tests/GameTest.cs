@@ -86,6 +86,17 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
+    /// Clicks a panel's close button: the panel stays while its closing clip plays, then goes.
+    /// </summary>
+    protected static void CloseAfterItsClip(string sClick, string sPanel)
+    {
+        Do(sClick);
+        Assert.Contains(sPanel, Show());
+        Do("wait 0.6");
+        Assert.DoesNotContain(sPanel, Show());
+    }
+
+    /// <summary>
     /// A port that refuses connections.
     /// </summary>
     protected static int ClosedPort()

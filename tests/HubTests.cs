@@ -93,10 +93,7 @@ public class HubTests : GameTest
             string sScreen = WaitUntil(s => Regex.Matches(s, "NotificationRow").Count == 2 && s.Contains("Second note"));
             Assert.Contains("Details  \"Welcome back, Player One!\"", sScreen);
             Assert.DoesNotContain("UnreadBadge", sScreen);
-            Do("click GameSelectionPanel NotificationPanelCloseButtonClick");
-            Assert.Contains("NotificationPanel", Show());
-            Do("wait 0.6");
-            Assert.DoesNotContain("NotificationPanel", Show());
+            CloseAfterItsClip("click GameSelectionPanel NotificationPanelCloseButtonClick", "NotificationPanel");
         }
     }
 

@@ -142,10 +142,7 @@ public class MatchTests : GameTest
         Assert.DoesNotContain("GameRules", WaitFor("WaitingText"));
         Do("click GamePlayPanel HelpPanelOpenButtonClick");
         Assert.Contains("GameRules", Show());
-        Do("click GamePlayPanel HelpPanelCloseButtonClick");
-        Assert.Contains("GameRules", Show());
-        Do("wait 0.6");
-        Assert.DoesNotContain("GameRules", Show());
+        CloseAfterItsClip("click GamePlayPanel HelpPanelCloseButtonClick", "GameRules");
     }
 
     [Fact]
