@@ -108,15 +108,7 @@ public static class Player
             MethodInfo m = target.GetType().GetMethods().FirstOrDefault(x => x.Name == sMethod && x.GetParameters().Length == iArgs);
             if (m == null) continue;
             object[] arrArgs = iArgs == 0 ? null : new[] { Convert.ChangeType(sArg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
-            try
-            {
-                m.Invoke(target, arrArgs);
-            }
-            catch (TargetInvocationException e)
-            {
-                EngineHost.listErrors.Add(e.InnerException.ToString());
-                Console.Error.WriteLine("Exception: " + e.InnerException);
-            }
+            EngineHost.Try(() => m.Invoke(target, arrArgs));
             return;
         }
         throw new ArgumentException("No method " + sMethod + " on " + go.name);

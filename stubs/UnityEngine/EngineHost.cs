@@ -228,7 +228,10 @@ namespace UnityEngine
             Try(() => b.Send(_message));
         }
 
-        static void Try(Action _action)
+        /// <summary>
+        /// Runs a script's code as the engine does: what it throws is logged and the game runs on.
+        /// </summary>
+        public static void Try(Action _action)
         {
             try
             {
