@@ -97,6 +97,25 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
+    /// Runs the steps with the console captured, where the server stand-in writes, and returns what it got.
+    /// </summary>
+    protected static string ConsoleOutputOf(Action steps)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            steps();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    /// <summary>
     /// A port that refuses connections.
     /// </summary>
     protected static int ClosedPort()

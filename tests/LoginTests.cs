@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -60,22 +58,15 @@ public class LoginTests : GameTest
     {
         StartGame();
         Settle();
-        TextWriter console = Console.Out;
-        StringWriter mail = new StringWriter();
-        Console.SetOut(mail);
-        try
+        string sMail = ConsoleOutputOf(() =>
         {
             Do("type EmailField player.three@mail.example", "type PasswordField PASSWORD_PLACEHOLDER", "click LoginScreen NormalLogin");
             WaitFor("OTPField");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        });
         Settle();
         Do("type OTPField 0000", "click OTPVerificationScreen OTPVerification");
         Alert("Invalid OTP");
-        Do("type OTPField " + Regex.Match(mail.ToString(), @"OTP for player.three@mail.example: (\d+)").Groups[1].Value, "click OTPVerificationScreen OTPVerification");
+        Do("type OTPField " + Regex.Match(sMail, @"OTP for player.three@mail.example: (\d+)").Groups[1].Value, "click OTPVerificationScreen OTPVerification");
         string sHub = WaitFor("NameText  \"Player Three\"");
         Assert.DoesNotContain("AlertPopup", sHub);
         Assert.Equal(Constant.TRUE, Database.Instance.GetString(Database.Key.IS_LOGGEDIN));

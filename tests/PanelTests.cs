@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using GameServerStub;
 using UnityEngine;
 using Xunit;
@@ -29,13 +27,12 @@ public class PanelTests : GameTest
         Alert("Please enter amount");
         Do("type RedeemAmount 5000", "click RedeemPanel Redeem");
         Alert("Insufficient coins");
-        StringWriter log = new StringWriter();
-        TextWriter outBefore = Console.Out;
-        Console.SetOut(log);
-        Do("type ProviderDropdown CashWallet", "type RedeemAmount 300", "click RedeemPanel Redeem");
-        Alert("Redeem Request Sent Successfully");
-        Console.SetOut(outBefore);
-        Assert.Contains("300 coins to CashWallet", log.ToString());
+        string sLog = ConsoleOutputOf(() =>
+        {
+            Do("type ProviderDropdown CashWallet", "type RedeemAmount 300", "click RedeemPanel Redeem");
+            Alert("Redeem Request Sent Successfully");
+        });
+        Assert.Contains("300 coins to CashWallet", sLog);
         Assert.Contains("Title  \"GameSelectionPanel\"", WaitFor("CoinText  \"700\""));
         Assert.Equal(700, UserOf("player.one@mail.example").WalletMoney);
     }
