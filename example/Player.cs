@@ -53,7 +53,22 @@ public static class Player
                 string sText = sRest.Substring(arrArgs[0].Length).Trim();
                 Dropdown dropdown = goField.GetComponent<Dropdown>();
                 int iOption = dropdown == null ? -1 : dropdown.options.FindIndex(o => o.text == sText);
-                if (iOption >= 0) dropdown.value = iOption; else goField.GetComponent<InputField>().text = sText;
+                if (iOption >= 0)
+                {
+                    dropdown.value = iOption;
+                    break;
+                }
+                // A player types one key a frame into the focused field; letters and spaces also reach Input as key presses.
+                InputField field = goField.GetComponent<InputField>();
+                field.ActivateInputField();
+                field.text = "";
+                foreach (char c in sText)
+                {
+                    field.text += c;
+                    if (!char.IsDigit(c) && Enum.TryParse(c == ' ' ? "Space" : c.ToString(), true, out KeyCode key)) EngineHost.PressKey(key);
+                    Frame();
+                }
+                field.DeactivateInputField();
                 break;
             case "key":
                 EngineHost.PressKey(Enum.Parse<KeyCode>(sRest, true));

@@ -146,8 +146,10 @@ public class GameManager : MonoBehaviour {
 			User component = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User> ();
 			if (component.txtStatus.text == txtWinningNumber.text) {
 				component.goCrown.SetActive (true);
-				component.crownAnimationEndPos = arrUserCrownEndPos [i];
-				component.coinEndPos = arrUserCoinEndPos [i];
+				// The winner's seat, not its place among the children, which a freed and reused seat changes.
+				int iSeat = System.Array.IndexOf (arrUserPos, component.endPos);
+				component.crownAnimationEndPos = arrUserCrownEndPos [iSeat];
+				component.coinEndPos = arrUserCoinEndPos [iSeat];
 				component.MoveCrown ();
 				GameObject coin = Instantiate (goCoinPrefab, Vector3.zero, Quaternion.identity);
 				StartCoroutine (MoveCoinPrefab (coin, component.coinEndPos, false,component.winningEffectPos));
@@ -294,14 +296,15 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void ReavelNumber(string _sNumber, string _sUserId, string _sWinningAmount){
+		// The local player's number and winnings are set even when no opponent is left seated.
+		if(_sUserId == Database.Instance.GetString(Database.Key.USER_ID)){
+			GamePlay.Instance.ifUserInputTxt.text = _sNumber;
+			iWinningAmount = int.Parse (_sWinningAmount);
+		}
 		for(int i=0; i < goUserContainer.transform.childCount; i++){
 			User component = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User>();
 			if (component.sUserId == _sUserId) {
 				component.txtStatus.text = _sNumber;
-
-			} else if(_sUserId == Database.Instance.GetString(Database.Key.USER_ID)){
-				GamePlay.Instance.ifUserInputTxt.text = _sNumber;
-				iWinningAmount = int.Parse (_sWinningAmount);
 
 			}
 		}		

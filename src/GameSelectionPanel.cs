@@ -219,9 +219,9 @@ public class GameSelectionPanel : MonoBehaviour
                                     txtUnreadNotificationCount.text = result.ToString();
                                 }
                                 // The XP point string goes straight into fillAmount, which Unity
-                                // clamps to 0..1. For example, "0.4" fills 40% and any value of 1
-                                // or more shows full.
-                                imgXPLevelfillbar.fillAmount = float.Parse(Database.Instance.GetString(Database.Key.XP_POINT));
+                                // clamps to 0..1. For example, "0.4" fills 40% on any device locale
+                                // and any value of 1 or more shows full.
+                                imgXPLevelfillbar.fillAmount = float.Parse(Database.Instance.GetString(Database.Key.XP_POINT), System.Globalization.CultureInfo.InvariantCulture);
 
                                 Debug.Log(_response.GetText());
                                 Debug.Log(Database.Instance.GetString(Database.Key.GAME_COIN));

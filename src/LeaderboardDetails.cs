@@ -43,6 +43,12 @@ public class LeaderboardDetails : MonoBehaviour
         {
             _str = Configuration.Instance.GetDummyImageUrl();
         }
+        // A row filled again lets go of the picture it loaded before.
+        if (downloadImage)
+        {
+            if (image.sprite && image.sprite.texture == downloadImage) Destroy(image.sprite);
+            Destroy(downloadImage);
+        }
         downloadImage = new Texture2D(1, 1);
         Web.Create()
                 .SetUrl(_str,

@@ -30,12 +30,14 @@ public class Login : MonoBehaviour
     
     void Update()
     {
-        if(Input.GetKeyDown(KeyCode.Space))
+        // The test logins fill only while neither field is being typed into, so a typed s or space stays.
+        bool bTyping = ifEmailField.isFocused || ifPasswordField.isFocused;
+        if(!bTyping && Input.GetKeyDown(KeyCode.Space))
         {
             ifEmailField.text = "player.one@mail.example";
             ifPasswordField.text = "PASSWORD_PLACEHOLDER";
         }
-        if(Input.GetKeyDown(KeyCode.S))
+        if(!bTyping && Input.GetKeyDown(KeyCode.S))
         {
             ifEmailField.text = "player.two@mail.example";
             ifPasswordField.text = "PASSWORD_PLACEHOLDER";

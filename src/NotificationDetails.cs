@@ -12,6 +12,7 @@ public class NotificationDetails : MonoBehaviour
 
     public void SetData(string id, string details)
     {
+        txtId.text = id;
         txtDetails.text = details;
     }
 }

@@ -83,11 +83,13 @@ public class NotificationPanel : MonoBehaviour
         
     }
     /// <summary>
-    /// Re-fetches on any popup retry while this panel is enabled.
+    /// Re-fetches on any popup retry while this panel is enabled, clearing the old rows first as
+    /// OnEnable does.
     /// </summary>
     void OnRetryInternetConnection(string _str)
     {
         Debug.Log("String: " + _str);
+        notificationScrollView.Clear();
         GetNotificationAPICall();
     }  
 }

@@ -25,9 +25,9 @@ public class RematchPanel : MonoBehaviour
     {
         Debug.Log("Amount: "+ Database.Instance.GetString(Database.Key.AMOUNT));
         Debug.Log("GameCoin: " + Database.Instance.GetString(Database.Key.GAME_COIN));
-        // Both strings must parse as integers or int.Parse throws; a stored amount equal to the
-        // shown coins counts as insufficient.
-        if (int.Parse(Database.Instance.GetString(Database.Key.AMOUNT)) < int.Parse(GamePlay.Instance.txtCoin.text))
+        // Both strings must parse as integers or int.Parse throws; shown coins equal to the stored
+        // amount are enough, as for the first stake.
+        if (int.Parse(Database.Instance.GetString(Database.Key.AMOUNT)) <= int.Parse(GamePlay.Instance.txtCoin.text))
         {
             Debug.Log("If");
             SingletonClass<AudioManager>.Instance.ButtonTapSound();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -11,7 +12,11 @@ public class HubTests : GameTest
     {
         StartGame();
         UserOf("player.one@mail.example").Notifications.ForEach(n => n.Read = true);
+        // A device whose locale writes 0,4 reads the server's 0.4 the same.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         string sHub = SignIn();
+        CultureInfo.CurrentCulture = culture;
         foreach (string sLine in new[] { "NameText  \"Player One\"", "CoinText  \"1000\"", "LevelText  \"LEVEL 3\"", "XPFill  fill 0.4", "FacebookButton" })
         {
             Assert.Contains(sLine, sHub);

@@ -114,7 +114,22 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void RematchWithoutMoreCoinsThanTheStakeAfterASharedWinSaysInsufficientBalanceAndLeaves()
+    public void APlayerLeftAloneInTheRoundIsGivenANumberThatWinsAndTheCoinsAreAdded()
+    {
+        StartGame("--wait", "2", "--typing", "3");
+        using (SocketPlayer two = SignInAgainstPlayerTwo())
+        {
+            two.Expect("game_start");
+            WaitFor("PotText  \"40\"");
+            two.Send("leave");
+            WaitUntil(s => !s.Contains("Player Two"));
+            Assert.Matches("UserNumber  \\[\\d{3}\\]", WaitFor("MainUserCrown", 10));
+            WaitFor("CoinText  \"1012\"");
+        }
+    }
+
+    [Fact]
+    public void RematchWithFewerCoinsThanTheStakeAfterASharedWinSaysInsufficientBalanceAndLeaves()
     {
         StartGame("--wait", "2", "--typing", "2", "--rematch", "1");
         UserOf("player.one@mail.example").WalletMoney = 20;

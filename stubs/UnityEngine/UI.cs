@@ -35,6 +35,9 @@ namespace UnityEngine.UI
     {
         string sText = "";
         public string text { get { return sText; } set { sText = value ?? ""; } }
+        public bool isFocused { get; private set; }
+        public void ActivateInputField() { isFocused = true; }
+        public void DeactivateInputField() { isFocused = false; }
     }
 
     public class Dropdown : Behaviour
