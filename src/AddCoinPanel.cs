@@ -22,7 +22,7 @@ public class AddCoinPanel : MonoBehaviour
 
     public void CloseOnclick()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         // The close animation is triggered while the page switch waits behind the loading overlay.
         GetComponent<Animator>().SetTrigger("TCloseAddCoin");
         StartCoroutine(UiController.instance.ActiveSpecificPage("GameSelectionPanel"));

@@ -28,7 +28,7 @@ public class BetAmountSelectionPanel : MonoBehaviour
 
     public void CloseGamePlayPanel()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         SceneManager.LoadScene("GameSelection");
         // Leaving resets the state machine to NONE as the selection scene loads.
         FSMCreateInstance<GameFSM>.Instance.Transit(State.TransitionState.NONE, null);
@@ -38,7 +38,7 @@ public class BetAmountSelectionPanel : MonoBehaviour
     {
         Debug.Log("GameId: " + Database.Instance.GetString(Database.Key.GAME_ID));
 
-        SingletonClass<LoadingCanvas>.Instance.ShowLoadingPopUp("Loading...");
+        LoadingCanvas.Instance.ShowLoadingPopUp("Loading...");
 
         Web.Create()
           .SetUrl(Configuration.Instance.GetApi(Configuration.ApiKey.AMOUNT_LIST), Web.RequestType.POST, Web.ResponseType.TEXT)
@@ -68,13 +68,13 @@ public class BetAmountSelectionPanel : MonoBehaviour
               }
               // The overlay is hidden on every success path, including unknown statuses, which
               // leave the old amounts shown.
-              SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+              LoadingCanvas.Instance.HideLoadingPopUp();
               Debug.Log(_response.GetText());
               _web.Close();
           })
           .SetOnFailureDelegate((_web, _response) =>
           {
-              SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+              LoadingCanvas.Instance.HideLoadingPopUp();
               // The failure text is inspected to tell a connectivity problem from any other error.
               if (_response.GetText().Contains("check the connectivity"))
               {
@@ -100,7 +100,7 @@ public class BetAmountSelectionPanel : MonoBehaviour
     public void BetAmountSelectButtonClick(int _buttonNumber)
     {
         Debug.Log(listAmountText[_buttonNumber].text);
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
 
         // No match is requested while the device reports no network.
         if (Application.internetReachability == NetworkReachability.NotReachable)

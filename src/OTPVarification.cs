@@ -32,27 +32,27 @@ public class OTPVarification : MonoBehaviour
 
     public void SignUp()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         gameObject.GetComponent<Animator>().SetTrigger("tLoginScreenClose");
         StartCoroutine(UiController.instance.ActiveSpecificPage("SignUpScreen"));
     }
     public void OpenSplashPage()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         gameObject.GetComponent<Animator>().SetTrigger("tLoginScreenClose");
         StartCoroutine(UiController.instance.ActiveSpecificPage("SplashScreen"));
     }
 
     public void ForgotPasswordOnclick()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         gameObject.GetComponent<Animator>().SetTrigger("tLoginScreenClose");
         StartCoroutine(UiController.instance.ActiveSpecificPage("ForgotPassword"));
     }
 
     public void OTPVerification()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         OTPVerificationAPIcall();
     }
 
@@ -62,7 +62,7 @@ public class OTPVarification : MonoBehaviour
     /// </summary>
     private void OTPVerificationAPIcall()
     {
-        SingletonClass<LoadingCanvas>.Instance.ShowLoadingPopUp("Loading...");
+        LoadingCanvas.Instance.ShowLoadingPopUp("Loading...");
         Web.Create()
         .SetUrl(Configuration.Instance.GetApi(Configuration.ApiKey.OTP_VERIFICATION), Web.RequestType.POST, Web.ResponseType.TEXT)
         .AddField(Constant.EMAIL, Database.Instance.GetString(Database.Key.EMAIL))
@@ -117,12 +117,12 @@ public class OTPVarification : MonoBehaviour
                 PopupCanvas.Instance.ShowAlertPopUp(jsonData["message"].Value, false);
                 Debug.Log(jsonData["message"].Value.ToString());
             }
-            SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+            LoadingCanvas.Instance.HideLoadingPopUp();
             _web.Close();
         })
         .SetOnFailureDelegate((Web _web, Response _response) =>
         {
-            SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+            LoadingCanvas.Instance.HideLoadingPopUp();
             // The connectivity case is told apart only by this substring in the failure text; only
             // that case offers a retry.
             if (_response.GetText().Contains("check the connectivity"))

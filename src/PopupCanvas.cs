@@ -83,14 +83,14 @@ public class PopupCanvas : MonoBehaviour
     #region ClickMethods
     public void QuitNo()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         bIsPopupActive = false;
         quitPopupCanvas.SetActive(false);
     }
 
     public void QuitYes()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         // Application.Quit does nothing in the Unity editor.
         Application.Quit();
     }

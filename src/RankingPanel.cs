@@ -40,7 +40,7 @@ public class RankingPanel : MonoBehaviour
         {
             leaderBoardDetailsScrollView.Clear();
         }
-        SingletonClass<LoadingCanvas>.Instance.ShowLoadingPopUp("Loading...");
+        LoadingCanvas.Instance.ShowLoadingPopUp("Loading...");
         Web.Create()
         .SetUrl(Configuration.Instance.GetApi(Configuration.ApiKey.LEADERBOARD), Web.RequestType.POST, Web.ResponseType.TEXT)
         .AddHeader(Constant.ACCESS_TOKEN, Database.Instance.GetString(Database.Key.ACCESS_TOKEN))
@@ -70,12 +70,12 @@ public class RankingPanel : MonoBehaviour
                 PopupCanvas.Instance.ShowAlertPopUp(jsonData["message"].Value.ToString(), false);
             }
 
-            SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+            LoadingCanvas.Instance.HideLoadingPopUp();
             _web.Close();
         })
         .SetOnFailureDelegate((Web _web, Response _response) =>
         {
-            SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+            LoadingCanvas.Instance.HideLoadingPopUp();
             if (_response.GetText().Contains("check the connectivity"))
             {
                 PopupCanvas.Instance.ShowAlertPopUp("Please check your internet connection!", true);
@@ -92,7 +92,7 @@ public class RankingPanel : MonoBehaviour
     }
     public void CloseOnclick()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         GetComponent<Animator>().SetTrigger("TCloseRanking");
         StartCoroutine(UiController.instance.ActiveSpecificPage("GameSelectionPanel"));
     }

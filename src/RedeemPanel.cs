@@ -53,7 +53,7 @@ public class RedeemPanel : MonoBehaviour
 
     public void CloseOnclick()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         GetComponent<Animator>().SetTrigger("TCloseRedeem");
         StartCoroutine(UiController.instance.ActiveSpecificPage("GameSelectionPanel"));
     }
@@ -75,7 +75,7 @@ public class RedeemPanel : MonoBehaviour
 
     private void RedeemAPICall()
     {
-        SingletonClass<LoadingCanvas>.Instance.ShowLoadingPopUp("Loading...");
+        LoadingCanvas.Instance.ShowLoadingPopUp("Loading...");
         // Sends the visible text of the selected dropdown option, so renaming an option changes
         // the value the server gets.
         Debug.Log("DropDown :"+mobileBankingProvider.options[mobileBankingProvider.value].text);
@@ -131,11 +131,11 @@ public class RedeemPanel : MonoBehaviour
                 PopupCanvas.Instance.ShowAlertPopUp(jsonData["message"].Value.ToString(), false);
             }
             _web.Close();
-            SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+            LoadingCanvas.Instance.HideLoadingPopUp();
         })
         .SetOnFailureDelegate((Web _web, Response _response) =>
         {
-            SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+            LoadingCanvas.Instance.HideLoadingPopUp();
 
             if (_response.GetText().Contains("check the connectivity"))
             {
@@ -154,7 +154,7 @@ public class RedeemPanel : MonoBehaviour
 
     public void EditMobileNumberButtonClick()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         goUpdateMobilenumberPanel.SetActive(true);
     }
 

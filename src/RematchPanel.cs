@@ -30,7 +30,7 @@ public class RematchPanel : MonoBehaviour
         if (int.Parse(Database.Instance.GetString(Database.Key.AMOUNT)) <= int.Parse(GamePlay.Instance.txtCoin.text))
         {
             Debug.Log("If");
-            SingletonClass<AudioManager>.Instance.ButtonTapSound();
+            AudioManager.Instance.ButtonTapSound();
             SocketController.Instance.AcceptRematch();
             this.GetComponent<Animator>().SetTrigger("tWaitingPanel");
             GameManager.Instance.goRematchPopup.SetActive(false);
@@ -46,7 +46,7 @@ public class RematchPanel : MonoBehaviour
 
     public void NoButtonClicked()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         SocketController.Instance.DeclineRematch();
 
         // Net result since the game started, e.g. 120 shown coins and 150 start coins give -30,

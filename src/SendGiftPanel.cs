@@ -42,7 +42,7 @@ public class SendGiftPanel : MonoBehaviour
 
     public void CloseOnclick()
     {
-        SingletonClass<AudioManager>.Instance.ButtonTapSound();
+        AudioManager.Instance.ButtonTapSound();
         GetComponent<Animator>().SetTrigger("TSendGift");
         StartCoroutine(UiController.instance.ActiveSpecificPage("GameSelectionPanel"));
     }
@@ -68,7 +68,7 @@ public class SendGiftPanel : MonoBehaviour
 
     private void SendGiftAPICall()
     {
-        SingletonClass<LoadingCanvas>.Instance.ShowLoadingPopUp("Loading...");
+        LoadingCanvas.Instance.ShowLoadingPopUp("Loading...");
         Debug.Log("Player_Id " + ifPlayerId.text + " Amount : "+ifAmount.text);
         Web.Create()
         .SetUrl(Configuration.Instance.GetApi(Configuration.ApiKey.SEND_GIFT), Web.RequestType.POST, Web.ResponseType.TEXT)
@@ -108,11 +108,11 @@ public class SendGiftPanel : MonoBehaviour
                 PopupCanvas.Instance.ShowAlertPopUp(jsonData["message"].Value.ToString(), false);
             }
             _web.Close();
-            SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+            LoadingCanvas.Instance.HideLoadingPopUp();
         })
         .SetOnFailureDelegate((Web _web, Response _response) =>
         {
-            SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+            LoadingCanvas.Instance.HideLoadingPopUp();
             if (_response.GetText().Contains("check the connectivity"))
             {
                 // The retry button is switched on here explicitly, in addition to passing true to

@@ -63,7 +63,7 @@ public class UiController : MonoBehaviour
     public IEnumerator ActiveSpecificPage(string _pagename)
     {
 
-        SingletonClass<LoadingCanvas>.Instance.ShowLoadingPopUp();
+        LoadingCanvas.Instance.ShowLoadingPopUp();
         // The previous page is captured before everything is hidden; afterwards nothing would be
         // visible.
         sPreviousPage = GetCurrentVisiblePage();
@@ -71,6 +71,6 @@ public class UiController : MonoBehaviour
         yield return new WaitForSeconds(0.45f);
         DisableAllpage();
         dictUiPanel[_pagename].gameObject.SetActive(true);
-        SingletonClass<LoadingCanvas>.Instance.HideLoadingPopUp();
+        LoadingCanvas.Instance.HideLoadingPopUp();
     }
 }
