@@ -29,7 +29,7 @@ public class GameManager : MonoBehaviour {
 	public GameObject goGameRulePanel;
 
 	public int iGameStartCoin, iWinCount, iPlayCount;
-	int iWinnerCount, iSS, iMM, i;
+	int iWinnerCount, iSS, iMM, iUserCount;
 	bool bDuplicateUser;
 	int iWinningAmount;
 	List<int> listBlankPos = new List<int>();
@@ -143,17 +143,17 @@ public class GameManager : MonoBehaviour {
 	void HighlightWinner(){
 		StartCoroutine ("HideWinningPopUpPanel");
 		for (int i = 0; i < goUserContainer.transform.childCount; i++) {
-			User component = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User> ();
-			if (component.txtStatus.text == txtWinningNumber.text) {
-				component.goCrown.SetActive (true);
+			User user = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User> ();
+			if (user.txtStatus.text == txtWinningNumber.text) {
+				user.goCrown.SetActive (true);
 				// The winner's seat, not its place among the children, which a freed and reused seat changes.
-				int iSeat = System.Array.IndexOf (arrUserPos, component.endPos);
-				component.crownAnimationEndPos = arrUserCrownEndPos [iSeat];
-				component.coinEndPos = arrUserCoinEndPos [iSeat];
-				component.MoveCrown ();
+				int iSeat = System.Array.IndexOf (arrUserPos, user.endPos);
+				user.crownAnimationEndPos = arrUserCrownEndPos [iSeat];
+				user.coinEndPos = arrUserCoinEndPos [iSeat];
+				user.MoveCrown ();
 				GameObject coin = Instantiate (goCoinPrefab, Vector3.zero, Quaternion.identity);
-				StartCoroutine (MoveCoinPrefab (coin, component.coinEndPos, false,component.winningEffectPos));
-				StartCoroutine (CrownAnimate (component.goCrown));
+				StartCoroutine (MoveCoinPrefab (coin, user.coinEndPos, false,user.winningEffectPos));
+				StartCoroutine (CrownAnimate (user.goCrown));
 				iWinnerCount++;
 			}
 		}
@@ -224,8 +224,8 @@ public class GameManager : MonoBehaviour {
 		// avatar or use up a seat.
 		bDuplicateUser = false;
 		for (int i = 0; i < goUserContainer.transform.childCount; i++) {
-			User component = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User> ();
-			if (component.sUserId == _sUserId) {
+			User user = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User> ();
+			if (user.sUserId == _sUserId) {
 				bDuplicateUser = true;
 				Debug.Log ("Duplicate user");
 			}
@@ -248,31 +248,31 @@ public class GameManager : MonoBehaviour {
 			// The first free seat is consumed, so a fifth opponent without a freed seat would find
 			// the list empty and index out of range.
 			listBlankPos.RemoveAt (0);
-			i++;
+			iUserCount++;
 		}
 	}
 
 	public void Status(string _stUserId, string _status){
 		for(int i=0; i < goUserContainer.transform.childCount; i++){
-			User component = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User>();
-			if (component.sUserId == _stUserId) {
-				component.txtStatus.text = _status;
+			User user = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User>();
+			if (user.sUserId == _stUserId) {
+				user.txtStatus.text = _status;
 			}
 		}		
 	}
 
 	public void LeaveUser(string _stUserId){
 		for(int i=0; i < goUserContainer.transform.childCount; i++){
-			User component = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User>();
-			if (component.sUserId == _stUserId) {
+			User user = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User>();
+			if (user.sUserId == _stUserId) {
 				// The seat is returned by matching the stored end position against the seat table,
 				// which relies on every seat position being distinct.
 				for (int j = 0; j < arrUserPos.Length; j++) {
-					if (component.endPos == arrUserPos [j]) {
+					if (user.endPos == arrUserPos [j]) {
 						listBlankPos.Add (j);
 					}
 				}
-				Destroy (component.gameObject);
+				Destroy (user.gameObject);
 			}
 		}
 	}
@@ -302,9 +302,9 @@ public class GameManager : MonoBehaviour {
 			iWinningAmount = int.Parse (_sWinningAmount);
 		}
 		for(int i=0; i < goUserContainer.transform.childCount; i++){
-			User component = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User>();
-			if (component.sUserId == _sUserId) {
-				component.txtStatus.text = _sNumber;
+			User user = goUserContainer.transform.GetChild (i).gameObject.GetComponent<User>();
+			if (user.sUserId == _sUserId) {
+				user.txtStatus.text = _sNumber;
 
 			}
 		}		
