@@ -13,7 +13,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        string sServer = "http://localhost:5080/", sSocket = "localhost:5081";
+        string sServer = Configuration.Instance.sServerUrl, sSocket = Configuration.Instance.sSocketHost + ":" + Configuration.Instance.iSocketPort;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             if (args[i] == "--server") sServer = args[i + 1];
